@@ -1,14 +1,19 @@
 // Stand-in for Infragistics' commercial XamDataGrid (Infragistics.Windows.DataPresenter), which no
 // registry serves. It holds only what Grid_SyncHeaders uses: field layouts built from the data
-// source's item types, a header row of LabelPresenters per layout and the records under it.
+// source's item types, a header row of LabelPresenters per layout with a resize grip, header
+// drag-and-drop that swaps two fields' positions, and the FieldPositionChanged event.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Data;
+using System.Windows.Input;
 using System.Windows.Markup;
 using Infragistics.Windows.DataPresenter.Events;
 
@@ -43,6 +48,24 @@ namespace Infragistics.Windows.DataPresenter
             }
         }
 
+        internal static void BindWidth(FrameworkElement element, Field field)
+        {
+            element.SetBinding(FrameworkElement.WidthProperty, new Binding("CellWidthResolved") { Source = field });
+        }
+
+        internal void MoveField(Field field, Field target)
+        {
+            FieldPosition position = field.ActualPosition;
+            field.ActualPosition = target.ActualPosition;
+            target.ActualPosition = position;
+
+            EventHandler<FieldPositionChangedEventArgs> handler = this.FieldPositionChanged;
+            if (handler != null)
+            {
+                handler(this, new FieldPositionChangedEventArgs(field));
+            }
+        }
+
         private static Type ItemType(Type type)
         {
             Type enumerable = new[] { type }.Concat(type.GetInterfaces())
@@ -59,6 +82,7 @@ namespace Infragistics.Windows.DataPresenter
                 layouts.Add(layout);
                 foreach (Field field in layout.Fields)
                 {
+                    field.PropertyChanged += this.Field_PropertyChanged;
                     if (field.IsExpandable)
                     {
                         field.ChildLayout = this.LayoutFor(layouts, ItemType(field.Property.PropertyType));
@@ -66,6 +90,14 @@ namespace Infragistics.Windows.DataPresenter
                 }
             }
             return layout;
+        }
+
+        private void Field_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "ActualPosition")
+            {
+                this.Render();
+            }
         }
 
         private void Render()
@@ -84,7 +116,7 @@ namespace Infragistics.Windows.DataPresenter
             StackPanel header = new StackPanel { Orientation = Orientation.Horizontal };
             foreach (Field field in columns)
             {
-                header.Children.Add(new LabelPresenter(field));
+                header.Children.Add(new LabelPresenter(this, layout, field));
             }
             panel.Children.Add(header);
 
@@ -93,7 +125,9 @@ namespace Infragistics.Windows.DataPresenter
                 StackPanel row = new StackPanel { Orientation = Orientation.Horizontal };
                 foreach (Field field in columns)
                 {
-                    row.Children.Add(new TextBlock { Text = Convert.ToString(field.Property.GetValue(record)), Width = field.CellWidthResolved });
+                    TextBlock cell = new TextBlock { Text = Convert.ToString(field.Property.GetValue(record)) };
+                    BindWidth(cell, field);
+                    row.Children.Add(cell);
                 }
                 panel.Children.Add(row);
 
@@ -128,9 +162,12 @@ namespace Infragistics.Windows.DataPresenter
         internal Type Type { get; private set; }
     }
 
-    public class Field
+    public class Field : INotifyPropertyChanged
     {
         private const double DefaultWidth = 100;
+
+        private FieldLength? width;
+        private FieldPosition actualPosition;
 
         internal Field(PropertyInfo property, int index)
         {
@@ -139,9 +176,25 @@ namespace Infragistics.Windows.DataPresenter
             this.ActualPosition = new FieldPosition(index, 0, 1, 1);
         }
 
+        public event PropertyChangedEventHandler PropertyChanged;
+
         public int Index { get; private set; }
 
-        public FieldLength? Width { get; set; }
+        public FieldLength? Width
+        {
+            get
+            {
+                return this.width;
+            }
+            set
+            {
+                if (!Nullable.Equals(this.width, value))
+                {
+                    this.width = value;
+                    this.OnPropertyChanged("CellWidthResolved");
+                }
+            }
+        }
 
         public double CellWidthResolved
         {
@@ -151,7 +204,21 @@ namespace Infragistics.Windows.DataPresenter
             }
         }
 
-        public FieldPosition ActualPosition { get; set; }
+        public FieldPosition ActualPosition
+        {
+            get
+            {
+                return this.actualPosition;
+            }
+            set
+            {
+                if (!this.actualPosition.Equals(value))
+                {
+                    this.actualPosition = value;
+                    this.OnPropertyChanged("ActualPosition");
+                }
+            }
+        }
 
         internal PropertyInfo Property { get; private set; }
 
@@ -162,6 +229,15 @@ namespace Infragistics.Windows.DataPresenter
             get
             {
                 return this.Property.PropertyType != typeof(string) && typeof(IEnumerable).IsAssignableFrom(this.Property.PropertyType);
+            }
+        }
+
+        private void OnPropertyChanged(string propertyName)
+        {
+            PropertyChangedEventHandler handler = this.PropertyChanged;
+            if (handler != null)
+            {
+                handler(this, new PropertyChangedEventArgs(propertyName));
             }
         }
     }
@@ -199,14 +275,51 @@ namespace Infragistics.Windows.DataPresenter
 
     public class LabelPresenter : ContentControl
     {
-        internal LabelPresenter(Field field)
+        private readonly XamDataGrid grid;
+        private readonly FieldLayout layout;
+        private readonly Thumb grip = new Thumb { Width = 4, Cursor = Cursors.SizeWE };
+
+        internal LabelPresenter(XamDataGrid grid, FieldLayout layout, Field field)
         {
+            this.grid = grid;
+            this.layout = layout;
             this.Field = field;
-            this.Content = new TextBlock { Text = field.Property.Name, Background = SystemColors.ControlBrush };
-            this.Width = field.CellWidthResolved;
+            this.AllowDrop = true;
+            this.grip.DragDelta += this.Grip_DragDelta;
+            DockPanel.SetDock(this.grip, Dock.Right);
+            this.Content = new DockPanel
+            {
+                Background = SystemColors.ControlBrush,
+                Children = { this.grip, new TextBlock { Text = field.Property.Name } }
+            };
+            XamDataGrid.BindWidth(this, field);
         }
 
         public Field Field { get; private set; }
+
+        protected override void OnMouseMove(MouseEventArgs e)
+        {
+            base.OnMouseMove(e);
+            if (e.LeftButton == MouseButtonState.Pressed && !this.grip.IsDragging)
+            {
+                DragDrop.DoDragDrop(this, this, DragDropEffects.Move);
+            }
+        }
+
+        protected override void OnDrop(DragEventArgs e)
+        {
+            base.OnDrop(e);
+            LabelPresenter source = e.Data.GetData(typeof(LabelPresenter)) as LabelPresenter;
+            if (source != null && source.layout == this.layout && source.Field != this.Field)
+            {
+                this.grid.MoveField(source.Field, this.Field);
+            }
+        }
+
+        private void Grip_DragDelta(object sender, DragDeltaEventArgs e)
+        {
+            this.Field.Width = new FieldLength(Math.Max(this.grip.Width, this.Field.CellWidthResolved + e.HorizontalChange));
+        }
     }
 }
 
@@ -214,6 +327,11 @@ namespace Infragistics.Windows.DataPresenter.Events
 {
     public class FieldPositionChangedEventArgs : EventArgs
     {
+        internal FieldPositionChangedEventArgs(Field field)
+        {
+            this.Field = field;
+        }
+
         public Field Field { get; private set; }
     }
 }

@@ -32,7 +32,7 @@ namespace Grid_SyncHeaders
             this.xamDataGrid2.DataSource = this.People;
         }
 
-        private void LabelPresenters_SizeChanged(object sender, SizeChangedEventArgs e)
+        private void xamDataGrid1_LabelPresenters_SizeChanged(object sender, SizeChangedEventArgs e)
         {
             LabelPresenter labelPresenter = sender as LabelPresenter;
 
@@ -49,7 +49,7 @@ namespace Grid_SyncHeaders
             }
         }
 
-        private void LabelPresenters_SizeChanged2(object sender, SizeChangedEventArgs e)
+        private void xamDataGrid2_LabelPresenters_SizeChanged(object sender, SizeChangedEventArgs e)
         {
             LabelPresenter labelPresenter = sender as LabelPresenter;
 
